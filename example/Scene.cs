@@ -25,6 +25,10 @@ public static class Scene
         {
             Make(sound, null, typeof(AudioSource));
         }
+        var camera = Make("Main Camera", null, typeof(Camera), typeof(ScaleBehaviour));
+        var highlight = camera.AddComponent<Highlight>();
+        highlight.Particle = Make("Particle", camera, typeof(ParticleSystem));
+        highlight.Childs = new GameObject[0];
         var game = Make("Game", null, typeof(LevelBehaviour)).GetComponent<LevelBehaviour>();
         var canvas = new GameObject("Canvas", typeof(RectTransform));
 
@@ -144,11 +148,6 @@ public static class Scene
             Make("Tip" + i, introPanel, typeof(Text)).GetComponent<Text>().text = "Tip " + i;
         }
         bigCube.GetComponent<Intro>().IntroPanel = introPanel;
-
-        var camera = Make("Main Camera", null, typeof(Camera), typeof(ScaleBehaviour));
-        var highlight = camera.AddComponent<Highlight>();
-        highlight.Particle = Make("Particle", camera, typeof(ParticleSystem));
-        highlight.Childs = new GameObject[0];
 
         var fireworks = Make("Fireworks", null, typeof(CFX_AutodestructWhenNoChildren), typeof(CFX_InspectorHelp));
         fireworks.SetActive(false);

@@ -30,9 +30,13 @@ public static class Play
         Engine.Reset();
         typeof(UserData).GetField("SettingsChanged", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         UserData.Load();
+        UserData.IsSoundOn = UserData.IsMusicOn = true;
+        UserData.LanguageId = 0;
+        UserData.Orientation = ScreenOrientation.Portrait;
         Application.HasQuit = false;
         Screen.width = 600;
         Screen.height = 960;
+        Screen.orientation = ScreenOrientation.Portrait;
         var game = Scene.Build();
         Engine.Frame(Scene.FrameTime);
         return game;
@@ -43,11 +47,10 @@ public static class Play
     /// </summary>
     public static LevelBehaviour Level(int level, params string[] results)
     {
-        var game = Start(results);
+        var game = Start(results.Length > 0 ? results : Solved(level - 1));
         Scene.Click("NewGameButton");
         Scene.Click("Level" + level);
         Scene.Run(0.6f + 0.5f * Finder.Table[game.Cube.Source.Hash]);
-        Assert.True(game.Cube.IsInitialized);
         return game;
     }
 

@@ -92,11 +92,11 @@ namespace UnityEngine.EventSystems
         public static readonly EventFunction<ISubmitHandler> submitHandler = (handler, eventData) => handler.OnSubmit(eventData);
 
         /// <summary>
-        /// Calls the handlers on the object that are enabled and active.
+        /// Calls the handlers on the object.
         /// </summary>
         public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
         {
-            var handlers = target.components.OfType<T>().Where(h => (h as Behaviour)?.live != false).ToList();
+            var handlers = target.components.OfType<T>().ToList();
             handlers.ForEach(h => functor(h, eventData));
             return handlers.Count > 0;
         }
