@@ -36,7 +36,7 @@ public class LevelBehaviour : GeneralBehaviour {
     {
         get
         {
-            return LevelsMoves[LevelNumber] * Mathf.CeilToInt(LevelNumber / 20f) * 10 * Mathf.CeilToInt(LevelNumber / 10f) * 4;
+            return LevelsMoves[LevelNumber - 1] * Mathf.CeilToInt(LevelNumber / 20f) * 10 * Mathf.CeilToInt(LevelNumber / 10f) * 4;
         }
     }
 

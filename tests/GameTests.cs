@@ -393,4 +393,18 @@ public class GameTests
         Assert.False(game.DeletePlayerPrefs);
         Assert.Equal(string.Empty, PlayerPrefs.GetString("Level1"));
     }
+
+    [Fact]
+    public void SolvingLevelSixtyShowsItsEndMenuWithStarsAndExperience()
+    {
+        var game = Play.Level(60);
+        Assert.Equal(18, Finder.Table[game.Cube.GetNode().Hash]);
+        Play.Solve(game);
+        Scene.Run(2.5f);
+        Assert.True(Play.Active("EndLevelMenu"));
+        Assert.Equal(18 * 3 * 10 * 6 * 4, UserData.Results[59].result);
+        Assert.Equal(UserData.Results[59].result.ToString(), Play.Text("ExpValue"));
+        Assert.Equal(3, UserData.Results[59].stars);
+        Assert.Equal(Color.white, Play.Get<Image>("Star3").color);
+    }
 }
