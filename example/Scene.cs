@@ -258,10 +258,10 @@ public static class Scene
             return true;
         }
         Input.SetMouseButton(true);
-        Engine.SendMessage(target, "OnMouseDown");
+        target.SendMessage("OnMouseDown");
         Engine.Frame(FrameTime);
         Input.SetMouseButton(false);
-        Engine.SendMessage(target, "OnMouseUpAsButton");
+        target.SendMessage("OnMouseUpAsButton");
         Engine.Frame(FrameTime);
         return true;
     }

@@ -74,17 +74,6 @@ namespace UnityEngine
             Input.EndFrame();
         }
 
-        /// <summary>
-        /// Sends a message by name, public or not, to every component of the object that has it.
-        /// </summary>
-        public static void SendMessage(GameObject target, string message)
-        {
-            foreach (var c in target.components.ToList())
-            {
-                Send(c, message);
-            }
-        }
-
         internal static void Send(Component c, string message)
         {
             var method = Method(c.GetType(), message);
@@ -156,7 +145,7 @@ namespace UnityEngine
                 b.live = live;
                 if (!b.gameObject.activeInHierarchy)
                 {
-                    coroutines.RemoveAll(r => r.Owner == b);
+                    coroutines.RemoveAll(r => ReferenceEquals(r.Owner, b));
                 }
                 Send(b, live ? "OnEnable" : "OnDisable");
             }
@@ -212,7 +201,7 @@ namespace UnityEngine
                 }
                 c.destroyed = true;
                 c.gameObject.components.Remove(c);
-                coroutines.RemoveAll(r => r.Owner == c);
+                coroutines.RemoveAll(r => ReferenceEquals(r.Owner, c));
                 return;
             }
             go.SetActive(false);

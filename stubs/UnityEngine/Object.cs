@@ -124,6 +124,17 @@ namespace UnityEngine
             return components.OfType<T>().ToArray();
         }
 
+        /// <summary>
+        /// Calls the method of that name, public or not, on every component that has it.
+        /// </summary>
+        public void SendMessage(string methodName)
+        {
+            foreach (var c in components.ToList())
+            {
+                Engine.Send(c, methodName);
+            }
+        }
+
         public void SetActive(bool value)
         {
             if (activeSelf != value)
@@ -313,11 +324,6 @@ namespace UnityEngine
         {
             var turn = Quaternion.Euler(new Vector3(xAngle, yAngle, zAngle));
             rotation = relativeTo == Space.World ? turn * rotation : rotation * turn;
-        }
-
-        internal override Component Copy()
-        {
-            throw new InvalidOperationException("a transform is made with its object");
         }
     }
 

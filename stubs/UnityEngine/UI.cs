@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: the UI components, events and the event system, as state only;
 // nothing is drawn.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.Events;
@@ -45,11 +46,21 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction call) { listeners.Add(call); }
         public void RemoveAllListeners() { listeners.Clear(); }
 
+        /// <summary>
+        /// Calls each listener; one that throws is logged, as the engine does, and the rest still run.
+        /// </summary>
         public void Invoke()
         {
             foreach (var call in listeners.ToList())
             {
-                call();
+                try
+                {
+                    call();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogError(e);
+                }
             }
         }
     }
