@@ -70,10 +70,9 @@ public static class Scene
             Label(toggle, property, property == "Sound" ? "Звук" : "Музыка");
         }
         var language = Make("LanguageButton", settings, typeof(LanguageButton));
-        Button("LanguageButton", settings, () => language.GetComponent<LanguageButton>().Increment(), language);
-        Label(language, "English", "Русский");
+        Label(Wire(language, language.GetComponent<LanguageButton>().Increment), "English", "Русский");
         var orientation = Make("OrientationButton", settings, typeof(OrientationButton));
-        Button("OrientationButton", settings, () => orientation.GetComponent<OrientationButton>().Increment(), orientation);
+        Wire(orientation, orientation.GetComponent<OrientationButton>().Increment);
         foreach (var name in new[] { "Portrait", "Landscape", "AutoRotation" })
         {
             Make(name, orientation, typeof(Text)).GetComponent<Text>().text = name;
@@ -92,7 +91,7 @@ public static class Scene
         var timer = Make("TimerButton", commandPanel, typeof(Button));
         Make("Text", timer, typeof(Text));
         Make("ShadowText", timer, typeof(Text));
-        Button("HelpButton", commandPanel, () => cube.Help()).GetComponent<Text>().text = "Hint 3";
+        Make("Text", Button("HelpButton", commandPanel, cube.Help), typeof(Text)).GetComponent<Text>().text = "Hint 3";
         Button("ReplayButton", commandPanel, () => game.Replay(), "Replay", "Заново");
         Button("AlignButton", commandPanel, () => cube.AlignRotation(), "Align", "Выровнять");
         var pausePanel = Panel("PausePanel", commandPanel);
@@ -193,23 +192,21 @@ public static class Scene
     }
 
     /// <summary>
-    /// A button wired as a scene's would be; on an object of its own, or on the given one.
+    /// A button wired as a scene's would be.
     /// </summary>
-    private static GameObject Button(string name, GameObject parent, UnityAction onClick, GameObject on)
+    private static GameObject Wire(GameObject go, UnityAction onClick)
     {
-        var button = (on ?? Make(name, parent)).AddComponent<Button>();
-        button.onClick.AddListener(onClick);
-        return button.gameObject;
+        go.AddComponent<Button>().onClick.AddListener(onClick);
+        return go;
     }
 
     private static GameObject Button(string name, GameObject parent, UnityAction onClick, params string[] translations)
     {
-        var button = Button(name, parent, onClick, (GameObject)null);
-        if (translations.Length == 0)
+        var button = Wire(Make(name, parent), onClick);
+        if (translations.Length > 0)
         {
-            return Make("Text", button, typeof(Text));
+            Label(button, translations);
         }
-        Label(button, translations);
         return button;
     }
 
