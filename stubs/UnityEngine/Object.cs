@@ -41,11 +41,6 @@ namespace UnityEngine
             return !(x == y);
         }
 
-        public static implicit operator bool(Object x)
-        {
-            return x != null;
-        }
-
         public override bool Equals(object other)
         {
             return ReferenceEquals(this, other);
