@@ -55,7 +55,7 @@ public class GameTests
         var stars = Enumerable.Range(1, 3).Select(i => GameObject.Find("Level1").transform.FindChild("Star" + i).GetComponent<Image>().color.r);
         Assert.Equal(new[] { 1f, 1f, 0.5f }, stars);
         Assert.False(Locked("Level21"));
-        Assert.Null(GameObject.Find("Level21").transform.FindChild("Star1").gameObject.activeSelf ? "" : null);
+        Assert.False(GameObject.Find("Level21").transform.FindChild("Star1").gameObject.activeSelf);
         Assert.True(Locked("Level22"));
         Assert.False(GameObject.Find("Level22").transform.FindChild("Text").gameObject.activeSelf);
         Assert.False(Locked("GameType2"));

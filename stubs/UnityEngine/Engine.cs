@@ -66,11 +66,12 @@ namespace UnityEngine
                     Step(c);
                 }
             }
-            foreach (var o in destroyed.ToList())
+            while (destroyed.Count > 0)
             {
+                var o = destroyed[0];
+                destroyed.RemoveAt(0);
                 Remove(o);
             }
-            destroyed.Clear();
             Input.EndFrame();
         }
 
