@@ -7,7 +7,7 @@ using UnityEngine;
 /// </summary>
 public static class Program
 {
-    private const string Usage = "commands: click NAME | drag DX DY | key NAME | wait SECONDS | screen W H | menu NAME ITEM | show";
+    private const string Usage = "commands: click NAME | drag DX DY | key NAME | wait SECONDS | screen W H | menu NAME ITEM | set NAME FIELD VALUE | show";
 
     public static void Main()
     {
@@ -23,7 +23,7 @@ public static class Program
             {
                 Execute(words);
             }
-            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
+            catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException || e is InvalidCastException)
             {
                 Console.WriteLine(Usage);
             }
@@ -56,6 +56,10 @@ public static class Program
                 break;
             case "menu":
                 Console.WriteLine(Scene.Menu(words[1], words[2]) ? "done" : "no such menu item");
+                break;
+            case "set":
+                var field = words[2].Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+                Console.WriteLine(Scene.Set(words[1], field[0], field[1]) ? "done" : "no such field");
                 break;
             case "show":
                 Console.Write(Scene.Show());

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text;
@@ -309,11 +310,34 @@ public static class Scene
     }
 
     /// <summary>
+    /// The editor's inspector: sets the public field of a component of the object to the value, read as the field's type.
+    /// </summary>
+    public static bool Set(string name, string field, string value)
+    {
+        GameObject target;
+        if (!built.TryGetValue(name, out target))
+        {
+            return false;
+        }
+        foreach (var component in target.GetComponents<Component>())
+        {
+            var info = component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public);
+            if (info != null)
+            {
+                info.SetValue(component, info.FieldType.IsEnum ? Enum.Parse(info.FieldType, value) : Convert.ChangeType(value, info.FieldType, CultureInfo.InvariantCulture));
+                return true;
+            }
+        }
+        return false;
+    }
+
+    /// <summary>
     /// Each active object, indented under its parent, with what a player would see of it.
     /// </summary>
     public static string Show()
     {
         var text = new StringBuilder();
+        text.Append("screen ").Append(Screen.width).Append(" x ").Append(Screen.height).Append(' ').Append(Screen.orientation).AppendLine();
         foreach (Transform root in UnityEngine.Object.FindObjectsOfType(typeof(Transform)).Cast<Transform>().Where(t => t.parent == null))
         {
             Show(root, 0, text);
@@ -352,6 +376,22 @@ public static class Scene
         if (cube != null)
         {
             text.Append(" rotation ").Append(item.localEulerAngles).Append(" cubes [").Append(string.Join(" ", cube.GetNode().Bytes)).Append(']');
+        }
+        else
+        {
+            text.Append(item.localPosition != Vector3.zero ? " at " + item.localPosition : string.Empty)
+                .Append(Quaternion.Angle(item.localRotation, Quaternion.identity) > 0.01f ? " rotation " + item.localEulerAngles : string.Empty)
+                .Append(item.localScale != new Vector3(1f, 1f, 1f) ? " scale " + item.localScale : string.Empty);
+        }
+        var camera = item.GetComponent<Camera>();
+        if (camera != null)
+        {
+            text.Append(" field of view ").Append(camera.fieldOfView.ToString(CultureInfo.InvariantCulture));
+        }
+        var particle = item.GetComponent<ParticleSystem>();
+        if (particle != null)
+        {
+            text.Append(particle.isStopped ? " stopped" : " playing");
         }
         text.AppendLine();
         foreach (Transform child in item)
