@@ -291,22 +291,13 @@ public static class Scene
     /// </summary>
     public static bool Menu(string name, string item)
     {
-        GameObject target;
-        if (!built.TryGetValue(name, out target))
-        {
-            return false;
-        }
-        foreach (var component in target.GetComponents<Component>())
+        return OnFirst(name, component =>
         {
             var method = component.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic)
                 .FirstOrDefault(m => m.GetCustomAttribute<ContextMenu>()?.menuItem == item);
-            if (method != null)
-            {
-                method.Invoke(component, null);
-                return true;
-            }
-        }
-        return false;
+            method?.Invoke(component, null);
+            return method != null;
+        });
     }
 
     /// <summary>
@@ -314,21 +305,21 @@ public static class Scene
     /// </summary>
     public static bool Set(string name, string field, string value)
     {
-        GameObject target;
-        if (!built.TryGetValue(name, out target))
-        {
-            return false;
-        }
-        foreach (var component in target.GetComponents<Component>())
+        return OnFirst(name, component =>
         {
             var info = component.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public);
-            if (info != null)
-            {
-                info.SetValue(component, info.FieldType.IsEnum ? Enum.Parse(info.FieldType, value) : Convert.ChangeType(value, info.FieldType, CultureInfo.InvariantCulture));
-                return true;
-            }
-        }
-        return false;
+            info?.SetValue(component, info.FieldType.IsEnum ? Enum.Parse(info.FieldType, value) : Convert.ChangeType(value, info.FieldType, CultureInfo.InvariantCulture));
+            return info != null;
+        });
+    }
+
+    /// <summary>
+    /// Tries each component of the built object of that name, inactive or not, until one is done.
+    /// </summary>
+    private static bool OnFirst(string name, Func<Component, bool> action)
+    {
+        GameObject target;
+        return built.TryGetValue(name, out target) && target.GetComponents<Component>().Any(action);
     }
 
     /// <summary>
