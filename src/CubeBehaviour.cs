@@ -106,7 +106,7 @@ public class CubeBehaviour : GeneralBehaviour
     {
         get
         {
-            return Cubes.Any(c => c.IsMoving) && !this.TargetRotation.HasValue;
+            return Cubes.Any(c => c.IsMoving) || this.TargetRotation.HasValue;
         }
     }
 
@@ -338,8 +338,11 @@ public class CubeBehaviour : GeneralBehaviour
                     var srcNode = this.HelpSourceNode;
                     this.SetTimeoutAction(0.3f, () =>
                       {
-                          this.HelpNodes = new Queue<Node>(Finder.GetPathTo(srcNode));
-                          this.HelpSourceNode = null;
+                          if (this.HelpSourceNode == srcNode)
+                          {
+                              this.HelpNodes = new Queue<Node>(Finder.GetPathTo(srcNode));
+                              this.HelpSourceNode = null;
+                          }
                       });
                 }
                 else if (!this.IsMoving)

@@ -42,8 +42,9 @@ public class Intro : GeneralBehaviour
         {
             Next();
         }
-        else if(current == Tips.GetUpperBound(0))
+        else if(current == Tips.GetUpperBound(0) && isPlayed == null)
         {
+            isPlayed = true;
             SetTimeoutAction(3, () => { Next(); });
         }
     }

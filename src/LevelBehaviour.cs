@@ -330,6 +330,8 @@ public class LevelBehaviour : GeneralBehaviour {
 		if (UserData.Results[LevelNumber - 1].time > GameTime)
         {
             Level.EndLevelMenu.GetComponent<EndGame>().ShowTimeRecord();
+            UserData.AddResult(LevelNumber, UserData.Results[LevelNumber - 1].stars, UserData.Results[LevelNumber - 1].result, GameTime);
+            UserData.Save();
         }
 		if (UserData.Results[LevelNumber - 1].result < Experiance)
 		{

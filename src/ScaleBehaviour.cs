@@ -9,6 +9,7 @@ public class ScaleBehaviour : MonoBehaviour {
 
 	private float screenWidth;
 	private float screenHeight;
+	private float positionScale = 1f;
 
 	// Use this for initialization
 	void Start () {
@@ -84,10 +85,11 @@ public class ScaleBehaviour : MonoBehaviour {
                     var rt = item.GetComponent<RectTransform>();
                     rt.localScale = new Vector3(scale, scale, 1f);
                     rt.anchoredPosition = new Vector3(
-                        rt.anchoredPosition.x * scale,
-                        rt.anchoredPosition.y * scale,
+                        rt.anchoredPosition.x / positionScale * scale,
+                        rt.anchoredPosition.y / positionScale * scale,
                         1f);
                 }
+                positionScale = scale;
             }
 
 			screenWidth = Screen.width;

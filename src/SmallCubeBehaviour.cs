@@ -239,13 +239,13 @@ public class SmallCubeBehaviour : GeneralBehaviour
 
     public void OnMouseUpAsButton()
     {
-        if (OnMouseDownTime == float.NaN && Level.Cube.MouseDownTime != null)
+        if (float.IsNaN(OnMouseDownTime) && Level.Cube.MouseDownTime != null)
             OnMouseDownTime = Level.Cube.MouseDownTime.Value;
 
         if (Input.touchCount == 0
             || (Input.touchCount == 1 && Input.GetTouch(0).phase == TouchPhase.Ended))
         {
-            if (OnMouseDownTime != float.NaN)
+            if (!float.IsNaN(OnMouseDownTime))
             {
                 if (Time.time - OnMouseDownTime < .25f)
                     OnMouseClick();

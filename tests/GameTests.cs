@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -122,6 +123,18 @@ public class GameTests
         Assert.Equal(next.Hash, game.Cube.GetNode().Hash);
         Assert.Equal(1, game.TurnsCount);
         Assert.True(sound.isPlaying);
+
+        // A tap held for 0.2 s: the cube's own press time has run out, the big cube's still counts.
+        var then = Finder.GetPath(next).First();
+        var held = GameObject.Find(Play.NameAt(game, then.Position));
+        Input.SetMouseButton(true);
+        held.SendMessage("OnMouseDown");
+        Scene.Run(0.2f);
+        Input.SetMouseButton(false);
+        held.SendMessage("OnMouseUpAsButton");
+        Scene.Run(0.5f);
+        Assert.Equal(then.Hash, game.Cube.GetNode().Hash);
+        Assert.Equal(2, game.TurnsCount);
     }
 
     [Fact]
@@ -199,6 +212,37 @@ public class GameTests
         Assert.Equal("Hint 0", Play.Label("HelpButton"));
         Scene.Click("HelpButton");
         Assert.Equal(3, game.HelpCount);
+    }
+
+    [Fact]
+    public void HintGoesBackOnceEachMoveWhenFramesSlowDuringItsPause()
+    {
+        // Fast slides, and slow frames in the pause at the solution: each move back is made once.
+        var game = Play.Level(5);
+        foreach (var cube in game.Cube.Cubes)
+        {
+            cube.speed = 20f;
+        }
+        var moves = Finder.Table[game.Cube.GetNode().Hash];
+        Scene.Click("HelpButton");
+        while (game.Cube.GetNode().Hash != Finder.Solution.Hash || game.Cube.IsMoving)
+        {
+            Engine.Frame(Scene.FrameTime);
+        }
+        for (int i = 0; i < 3; i++)
+        {
+            Engine.Frame(0.1f);
+        }
+        var distances = new List<byte>();
+        for (int i = 0; i < 600; i++)
+        {
+            Engine.Frame(Scene.FrameTime);
+            if (!game.Cube.IsMoving && Finder.Table[game.Cube.GetNode().Hash] != distances.LastOrDefault())
+            {
+                distances.Add(Finder.Table[game.Cube.GetNode().Hash]);
+            }
+        }
+        Assert.Equal(Enumerable.Range(1, moves).Select(d => (byte)d), distances);
     }
 
     [Fact]
@@ -301,6 +345,24 @@ public class GameTests
         Scene.Click("OrientationButton");
         Assert.True(Play.Active("Portrait"));
         Assert.Equal(45f, Play.Get<Camera>("Main Camera").fieldOfView);
+    }
+
+    [Fact]
+    public void ResizingAPortraitScreenTwiceScalesTheCommandButtonsFromTheirOwnPlaces()
+    {
+        Play.Level(2);
+        var help = Play.Get<RectTransform>("HelpButton");
+        help.anchoredPosition = new Vector2(100f, -40f);
+        Screen.width = 720;
+        Screen.height = 1152;
+        Engine.Frame(Scene.FrameTime);
+        Assert.Equal(120f, help.anchoredPosition.x, 3);
+        Screen.width = 600;
+        Screen.height = 960;
+        Engine.Frame(Scene.FrameTime);
+        Assert.Equal(100f, help.anchoredPosition.x, 3);
+        Assert.Equal(-40f, help.anchoredPosition.y, 3);
+        Assert.Equal(1f, help.localScale.x, 3);
     }
 
     [Fact]
