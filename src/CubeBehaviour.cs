@@ -159,8 +159,8 @@ public class CubeBehaviour : GeneralBehaviour
 
         this.GameTime = 0f;
         Transform timerButton = CommandPanel.transform.FindChild("TimerButton");
-        timerButton.FindChild("Text").GetComponent<UnityEngine.UI.Text>().text = TimeSpanExtension.ToTomeString(TimeSpan.FromSeconds(Level.GameTime));
-        timerButton.FindChild("ShadowText").GetComponent<UnityEngine.UI.Text>().text = TimeSpanExtension.ToTomeString(TimeSpan.FromSeconds(Level.GameTime));
+        timerButton.FindChild("Text").GetComponent<UnityEngine.UI.Text>().text = TimeSpanExtension.ToTimeString(TimeSpan.FromSeconds(Level.GameTime));
+        timerButton.FindChild("ShadowText").GetComponent<UnityEngine.UI.Text>().text = TimeSpanExtension.ToTimeString(TimeSpan.FromSeconds(Level.GameTime));
         this.ShowHelpsLeftCount();
 
         this.HelpSourceNode = null;
@@ -280,8 +280,8 @@ public class CubeBehaviour : GeneralBehaviour
             {
                 int time = Mathf.FloorToInt(Level.GameTime + GameTime);
                 Transform timerButton = CommandPanel.transform.FindChild("TimerButton");
-                timerButton.FindChild("Text").GetComponent<UnityEngine.UI.Text>().text = TimeSpanExtension.ToTomeString(TimeSpan.FromSeconds(time));
-                timerButton.FindChild("ShadowText").GetComponent<UnityEngine.UI.Text>().text = TimeSpanExtension.ToTomeString(TimeSpan.FromSeconds(time));
+                timerButton.FindChild("Text").GetComponent<UnityEngine.UI.Text>().text = TimeSpanExtension.ToTimeString(TimeSpan.FromSeconds(time));
+                timerButton.FindChild("ShadowText").GetComponent<UnityEngine.UI.Text>().text = TimeSpanExtension.ToTimeString(TimeSpan.FromSeconds(time));
                 Level.GameTime = time;
                 GameTime = 0f;
             }

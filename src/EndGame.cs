@@ -129,7 +129,7 @@ public class EndGame : GeneralBehaviour
                 GameObject.Find("TimesValue").GetComponent<TextValue>().SetValue(Level.GameTime);
                 GameObject.Find("HintsValue").GetComponent<TextValue>().SetValue(Level.HelpCount);
                 GameObject.Find("TurnsValue").GetComponent<TextValue>().SetValue(Level.TurnsCount);
-                GameObject.Find("ExpValue").GetComponent<TextValue>().SetValue(Level.Experiance);
+                GameObject.Find("ExpValue").GetComponent<TextValue>().SetValue(Level.Experience);
 
                 PlayerPrefs.DeleteKey("LevelNumber");
                 PlayerPrefs.DeleteKey("TurnsCount");

@@ -44,12 +44,12 @@ public class LevelBehaviour : GeneralBehaviour {
     {
         get
         {
-            int stars = Mathf.CeilToInt(3 * (Convert.ToSingle(Experiance) / MaxExp));
+            int stars = Mathf.CeilToInt(3 * (Convert.ToSingle(Experience) / MaxExp));
             return stars > 3 ? 3 : stars;
         }
     }
 
-    public int Experiance
+    public int Experience
     {
         get
         {
@@ -320,7 +320,7 @@ public class LevelBehaviour : GeneralBehaviour {
 
 	public void SaveResult()
 	{
-		if (UserData.Results[LevelNumber - 1].result < Experiance)
+		if (UserData.Results[LevelNumber - 1].result < Experience)
 		{
 			if (UserData.Results[LevelNumber - 1].result > 0)
 			{
@@ -333,9 +333,9 @@ public class LevelBehaviour : GeneralBehaviour {
             UserData.AddResult(LevelNumber, UserData.Results[LevelNumber - 1].stars, UserData.Results[LevelNumber - 1].result, GameTime);
             UserData.Save();
         }
-		if (UserData.Results[LevelNumber - 1].result < Experiance)
+		if (UserData.Results[LevelNumber - 1].result < Experience)
 		{
-			UserData.AddResult(LevelNumber, Stars, Experiance, GameTime);
+			UserData.AddResult(LevelNumber, Stars, Experience, GameTime);
 			UserData.Save();
         }
 	}

@@ -24,16 +24,16 @@ public class MainMenuPanel : GeneralBehaviour {
         if (!Level.IsLoadGameAvailable && PlayButton.activeSelf)
         {
             PlayButton.SetActive(false);
-            ShiftPersistantButtons(BUTTON_HEIGHT);
+            ShiftPersistentButtons(BUTTON_HEIGHT);
         }
         else if (Level.IsLoadGameAvailable && !PlayButton.activeSelf)
         {
             PlayButton.SetActive(true);
-            ShiftPersistantButtons(-BUTTON_HEIGHT);
+            ShiftPersistentButtons(-BUTTON_HEIGHT);
         }
     }
 
-    private void ShiftPersistantButtons(float diff)
+    private void ShiftPersistentButtons(float diff)
     {
         foreach (Transform child in transform)
         {

@@ -76,7 +76,7 @@ public class ScaleBehaviour : MonoBehaviour {
 				ManualUpdate = false;
 			}
 			
-			SreenRotated(isTabletView);
+			ScreenRotated(isTabletView);
 
             if (isTabletView == false) {
                 IEnumerable<Transform> items = FindObjectsOfType(typeof(Transform)).Select(t => (Transform) t).Where(t => t.parent != null && t.parent.name == "CommandPanel");
@@ -97,7 +97,7 @@ public class ScaleBehaviour : MonoBehaviour {
         }
 	}
 
-	public void SreenRotated(bool isTabletView = false)
+	public void ScreenRotated(bool isTabletView = false)
 	{
 		if (isTabletView)
 		{

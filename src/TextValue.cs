@@ -62,7 +62,7 @@ public class TextValue : GeneralBehaviour {
             else
             {
                 var ts = TimeSpan.FromSeconds(Mathf.CeilToInt(current));
-                SetText(ts.ToTomeString());
+                SetText(ts.ToTimeString());
             }
         }
     }

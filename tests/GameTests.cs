@@ -157,16 +157,16 @@ public class GameTests
         Play.Solve(game);
         Assert.True(Play.Active("Fireworks(Clone)"));
         Assert.True(Play.Get<AudioSource>("LevelCompleteSound").isPlaying);
-        Assert.Equal(new UserData.Result(2, game.Stars, game.Experiance, game.GameTime), UserData.Results[1]);
+        Assert.Equal(new UserData.Result(2, game.Stars, game.Experience, game.GameTime), UserData.Results[1]);
         Assert.Equal(UserData.Results[1].ToString(), PlayerPrefs.GetString("Level2"));
 
         Scene.Run(2.5f);
         Assert.False(Play.Active("Fireworks(Clone)"));
         Assert.True(Play.Active("EndLevelMenu"));
-        Assert.Equal(TimeSpan.FromSeconds(game.GameTime).ToTomeString(), Play.Text("TimesValue"));
+        Assert.Equal(TimeSpan.FromSeconds(game.GameTime).ToTimeString(), Play.Text("TimesValue"));
         Assert.Equal("0", Play.Text("HintsValue"));
         Assert.Equal("4", Play.Text("TurnsValue"));
-        Assert.Equal(game.Experiance.ToString(), Play.Text("ExpValue"));
+        Assert.Equal(game.Experience.ToString(), Play.Text("ExpValue"));
         Assert.Equal(3, game.Stars);
         Assert.All(new[] { "Star1", "Star2", "Star3" }, star => Assert.Equal(Color.white, Play.Get<Image>(star).color));
         Assert.True(Play.Get<AudioSource>("StarSound").isPlaying);
@@ -414,7 +414,7 @@ public class GameTests
         var start = game.GameTime;
         Scene.Run(3f);
         Assert.InRange(game.GameTime, start + 2, start + 3);
-        Assert.Equal(TimeSpan.FromSeconds(game.GameTime).ToTomeString(), Play.Label("TimerButton"));
+        Assert.Equal(TimeSpan.FromSeconds(game.GameTime).ToTimeString(), Play.Label("TimerButton"));
         Scene.Drag(0f, 0f);
         Assert.Equal(game.GameTime, PlayerPrefs.GetInt("GameTime"));
 

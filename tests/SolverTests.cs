@@ -118,8 +118,8 @@ public class UserDataTests
     [Fact]
     public void TimeIsShownInWholeMinutesAndSeconds()
     {
-        Assert.Equal("00 : 07", TimeSpan.FromSeconds(7).ToTomeString());
-        Assert.Equal("02 : 05", TimeSpan.FromSeconds(125).ToTomeString());
-        Assert.Equal("61 : 40", TimeSpan.FromSeconds(3700).ToTomeString());
+        Assert.Equal("00 : 07", TimeSpan.FromSeconds(7).ToTimeString());
+        Assert.Equal("02 : 05", TimeSpan.FromSeconds(125).ToTimeString());
+        Assert.Equal("61 : 40", TimeSpan.FromSeconds(3700).ToTimeString());
     }
 }
