@@ -14,29 +14,29 @@ public static class Finder
 
     public static int CountMoves(Node from, Node to)
     {
-        var src = new List<Node> { from };
+        var level = new List<Node> { from };
 
-        var hash = new HashSet<long>();
-        var cnt = 0;
-        hash.Add(from.Hash);
+        var visited = new HashSet<long>();
+        var moves = 0;
+        visited.Add(from.Hash);
 
-        while (src.Count > 0)
+        while (level.Count > 0)
         {
-            var tmp = new List<Node>();
-            foreach (var n in src)
+            var next = new List<Node>();
+            foreach (var n in level)
             {
                 if (n.Hash == to.Hash)
-                    return cnt;
-                tmp.AddRange(n.Move().Where(nn =>
+                    return moves;
+                next.AddRange(n.Move().Where(nn =>
                 {
-                    if (hash.Contains(nn.Hash))
+                    if (visited.Contains(nn.Hash))
                         return false;
-                    hash.Add(nn.Hash);
+                    visited.Add(nn.Hash);
                     return true;
                 }));
             }
-            src = tmp;
-            cnt++;
+            level = next;
+            moves++;
         }
 
         return -1;

@@ -43,16 +43,16 @@ public class LevelButtonScript : GeneralBehaviour {
         {
             if (_Text == null)
             {
-                var start = new List<GameObject>();
+                var texts = new List<GameObject>();
 
                 foreach (Transform child in transform)
                 {
                     if (child.name.StartsWith("Text"))
                     {
-                        start.Add(child.gameObject);
+                        texts.Add(child.gameObject);
                     }
                 }
-                _Text = start.ToArray();
+                _Text = texts.ToArray();
             }
             return _Text;
         }
@@ -64,16 +64,16 @@ public class LevelButtonScript : GeneralBehaviour {
         {
             if (_Stars == null)
             {
-                var start = new List<GameObject>();
+                var stars = new List<GameObject>();
 
                 foreach (Transform child in transform)
                 {
                     if (child.name.StartsWith("Star"))
                     {
-                        start.Add(child.gameObject);
+                        stars.Add(child.gameObject);
                     }
                 }
-                _Stars = start.ToArray();
+                _Stars = stars.ToArray();
             }
             return _Stars;
         }

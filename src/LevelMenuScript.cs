@@ -13,11 +13,11 @@ public class LevelMenuScript : GeneralBehaviour {
 	
 	public void OnEnable()
 	{
-		var enumer = UserData.Results.Skip(Skip).GetEnumerator();
+		var results = UserData.Results.Skip(Skip).GetEnumerator();
 		foreach(Transform child in transform) {
-			if (enumer.MoveNext())
+			if (results.MoveNext())
 			{
-				child.GetComponent<LevelButtonScript>().SetResult(enumer.Current);;
+				child.GetComponent<LevelButtonScript>().SetResult(results.Current);
 			}
 			else
 			{

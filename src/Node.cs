@@ -34,21 +34,21 @@ public class Node : IEnumerable<Node>
     {
     }
 
-    public Node(long Hash, byte? position = null, NodeMoveType move = NodeMoveType.None, bool direction = true)
+    public Node(long hash, byte? position = null, NodeMoveType move = NodeMoveType.None, bool direction = true)
     {
         MoveType = move;
-        this.Hash = Hash;
+        Hash = hash;
         // Reads Bytes, so Hash must be set first; with no zero byte this stores 255.
         Position = position ?? (byte) Array.IndexOf(Bytes, (byte) 0);
         Direction = direction;
     }
 
 
-    public Node(byte[] Bytes, byte? position = null, NodeMoveType move = NodeMoveType.None, bool direction = true)
+    public Node(byte[] bytes, byte? position = null, NodeMoveType move = NodeMoveType.None, bool direction = true)
     {
         MoveType = move;
-        Hash = BitConverter.ToInt64(Bytes, 0);
-        Position = position ?? (byte) Array.IndexOf(this.Bytes, (byte) 0);
+        Hash = BitConverter.ToInt64(bytes, 0);
+        Position = position ?? (byte) Array.IndexOf(Bytes, (byte) 0);
         Direction = direction;
     }
 

@@ -120,7 +120,7 @@ public static class UserData
 
     public struct Result
     {
-        static Func<string, string> cf = s => s.Trim();
+        static Func<string, string> trim = s => s.Trim();
 
         public readonly int level;
         public readonly int stars;
@@ -138,7 +138,7 @@ public static class UserData
             }
             else
             {
-                var array = str.Split(',').Select(cf).ToArray();
+                var array = str.Split(',').Select(trim).ToArray();
                 this.level = Convert.ToByte(array[0]);
                 this.stars = Convert.ToByte(array[1]);
                 this.result = Convert.ToInt32(array[2]);
