@@ -79,7 +79,7 @@ public class CubeBehaviour : GeneralBehaviour
     {
         get
         {
-            if ((!this._IsSolved.HasValue))
+            if (!this._IsSolved.HasValue)
             {
                 this._IsSolved = Finder.Solution.Bytes.SequenceEqual(Cubes.OrderBy(c => c.Index).Select(c => c.Value));
             }
@@ -267,8 +267,7 @@ public class CubeBehaviour : GeneralBehaviour
     float GameTime;
     public override void Update()
     {
-        Vector3 s = this.transformCache.localScale;
-        if (s.x < 1f)
+        if (this.transformCache.localScale.x < 1f)
         {
             this.transformCache.localScale = Vector3.MoveTowards(this.transformCache.localScale, new Vector3(1f, 1f, 1f), Time.deltaTime * 4f);
         }

@@ -227,7 +227,7 @@ public class EndGame : GeneralBehaviour
                         this.SetTimeoutAction((0.03f * 21.25f) * (starNum - 1), () =>
                         {
                             GetComponent<Image>().color = starNum <= Stars ?
-                                new Color(1f, 1f, 1f) :
+                                Color.white :
                                 new Color(0x13 / 255f, 0x40 / 255f, 0x65 / 255f);
                             if (starNum <= Stars)
                             {

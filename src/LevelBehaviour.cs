@@ -324,12 +324,12 @@ public class LevelBehaviour : GeneralBehaviour {
 		{
 			if (UserData.Results[LevelNumber - 1].result > 0)
 			{
-				Level.EndLevelMenu.GetComponent<EndGame>().ShowExpRecord();
+				EndLevelMenu.GetComponent<EndGame>().ShowExpRecord();
 			}
 		}
 		if (UserData.Results[LevelNumber - 1].time > GameTime)
         {
-            Level.EndLevelMenu.GetComponent<EndGame>().ShowTimeRecord();
+            EndLevelMenu.GetComponent<EndGame>().ShowTimeRecord();
             UserData.AddResult(LevelNumber, UserData.Results[LevelNumber - 1].stars, UserData.Results[LevelNumber - 1].result, GameTime);
             UserData.Save();
         }

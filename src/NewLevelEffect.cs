@@ -5,9 +5,8 @@ public class NewLevelEffect : GeneralBehaviour {
 
 	public override void Start() {
 		RectTransform rt = GetComponent<RectTransform>();
-		float distance = Vector3.Distance(rt.transform.localPosition, new Vector3(0.0f, 0.0f, 0.0f));
-		int deltaTime = 1;
-		speed = (distance / deltaTime);
+		// Per second: the stamp reaches the centre in the 1 s that its scale takes.
+		speed = Vector3.Distance(rt.transform.localPosition, Vector3.zero);
 	}
 	
 	public override void Update ()
@@ -16,13 +15,13 @@ public class NewLevelEffect : GeneralBehaviour {
         if (rt.localScale.x > 2f)
         {
             rt.localScale = new Vector3(rt.localScale.x - 8 * Time.deltaTime, rt.localScale.y - 8 * Time.deltaTime, 1f);
-            rt.transform.localPosition = Vector3.MoveTowards(rt.transform.localPosition, new Vector3(0.0f, 0.0f, 0.0f), speed * Time.deltaTime);
+            rt.transform.localPosition = Vector3.MoveTowards(rt.transform.localPosition, Vector3.zero, speed * Time.deltaTime);
             rt.transform.Rotate(new Vector3(0.0f, 0.0f, 1.0f), 360f * Time.deltaTime);
         }
         if (rt.localScale.x < 2f)
         {
             rt.localScale = new Vector3(2f, 2f, 1f);
-            rt.transform.eulerAngles = new Vector3(0f, 0f, 0f);
+            rt.transform.eulerAngles = Vector3.zero;
         }
 	}
 	

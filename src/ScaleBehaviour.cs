@@ -43,7 +43,7 @@ public class ScaleBehaviour : MonoBehaviour {
 		
 		if (Screen.width != screenWidth || Screen.height != screenHeight || ManualUpdate)
 		{
-            bool isTabletView = ((float)Screen.width/(float)Screen.height) > 1f;
+            bool isTabletView = ((float)Screen.width/Screen.height) > 1f;
 
             var scaleX = Screen.width / 600f;
 			var scaleY = Screen.height / 960f;

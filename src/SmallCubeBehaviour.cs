@@ -29,7 +29,7 @@ public class SmallCubeBehaviour : GeneralBehaviour
     {
         get
         {
-            return Convert.ToInt32(X * 4 + Y * 2 + Z);
+            return X * 4 + Y * 2 + Z;
         }
         set
         {

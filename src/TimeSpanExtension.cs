@@ -7,8 +7,8 @@ public static class TimeSpanExtension
     /// </summary>
     public static string ToTimeString(this TimeSpan self)
     {
-        return string.Format("{2}{0} : {3}{1}", (int)self.TotalMinutes, Convert.ToInt32(self.Seconds),
+        return string.Format("{2}{0} : {3}{1}", (int)self.TotalMinutes, self.Seconds,
             (int)self.TotalMinutes < 10 ? "0" : string.Empty,
-            Convert.ToInt32(self.Seconds) < 10 ? "0" : string.Empty);
+            self.Seconds < 10 ? "0" : string.Empty);
     }
 }
